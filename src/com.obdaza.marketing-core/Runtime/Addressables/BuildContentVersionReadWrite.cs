@@ -13,6 +13,12 @@ namespace NORLAFEN.Addressables
         private readonly IStorage _storage;
         private readonly Log _logger;
 
+        public BuildContentVersionReadWriter(IStorage storage, Log logger)
+        {
+            _storage = storage;
+            _logger = logger;
+        }
+
         public Task<Dictionary<string,string>> ReadBuildContentVersionData(CancellationToken ct)
         {
             return Task.Run(async () =>

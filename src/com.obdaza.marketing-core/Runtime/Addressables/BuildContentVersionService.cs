@@ -18,6 +18,11 @@ namespace NORLAFEN.Addressables
         private Dictionary<string,string> _buildContentVersionData;
         private bool _initialized;
 
+        public BuildContentVersionService(BuildContentVersionReadWriter buildContentVersionReadWriter)
+        {
+            _buildContentVersionReadWriter = buildContentVersionReadWriter;
+        }
+
         private async Task Initialize(CancellationToken ctx)
         {
             ctx.ThrowIfCancellationRequested();
