@@ -60,10 +60,3 @@ namespace UnityEngine.ResourceManagement.ResourceLocations
         public string InternalId { get; }
     }
 }
-
-namespace UnityEngine.Networking
-{
-    public class UnityWebRequest
-    {
-    }
-}

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using NORLAFEN.Core.Logging;
 using NORLAFEN.Core.Storage;
-using Utf8Json;
 
 namespace NORLAFEN.Addressables
 {

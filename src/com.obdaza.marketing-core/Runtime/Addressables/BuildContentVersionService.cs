@@ -3,12 +3,6 @@ using System.Collections.Generic;
 using System.Compat;
 using System.Threading;
 using System.Threading.Tasks;
-using NORLAFEN.Addressables;
-using NORLAFEN.Core.Logging;
-using NORLAFEN.Core.Storage;
-using UnityEngine;
-using UnityEngine.AddressableAssets;
-using UnityEngine.Networking;
 
 namespace NORLAFEN.Addressables
 {

@@ -3,7 +3,6 @@ using NORLAFEN.Core.Logging;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using Utf8Json;
 
 namespace NORLAFEN.Addressables
 {
