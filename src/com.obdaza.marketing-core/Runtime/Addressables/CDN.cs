@@ -34,7 +34,7 @@ namespace NORLAFEN.Addressables
             }
             else
             {
-                resource = $"com.obdaza.marketing-core";
+                resource = "com.obdaza.marketing-core";
                 if (!string.IsNullOrEmpty(_forceCatalogTag)) resource+=_forceCatalogTag;
 
                 return URLForCatalog(projectCompany, projectIdentifier, projectVersion, resource);
